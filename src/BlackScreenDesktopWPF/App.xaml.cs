@@ -9,6 +9,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Resources;
 using Common;
+using CountdownWindow = App.BlackScreen.TaskbarCornerWindow;
 using ScreenMonitor = System.Windows.Forms.Screen;
 
 namespace BlackScreenDesktopWPF
@@ -81,7 +82,7 @@ namespace BlackScreenDesktopWPF
             // The primary screen's window becomes MainWindow and is the only one shown in the
             // taskbar. Matching by DeviceName keeps it from being registered a second time in the
             // loop below.
-            var mainWindow = new BlackScreenWindow(this._appController, primaryScreen) { ShowInTaskbar = true, };
+            var mainWindow = new BlackScreenWindow(this._appController, primaryScreen, true) { ShowInTaskbar = true, };
             this._appController.Register(primaryScreen, mainWindow);
             MainWindow = mainWindow;
             foreach (var screen in ScreenMonitor.AllScreens.Where(screen => screen.DeviceName != primaryScreen.DeviceName))

@@ -490,6 +490,11 @@ public sealed partial class BlackScreenWindow : Window, IBlackScreenWindow
         return GetWindowHandle();
     }
 
+    public void OpenAppSettings()
+    {
+        new BlackScreenDesktopWPF.SettingsWindow(this).ShowDialog();
+    }
+
     private void OnFadeOutCompleted (object sender, EventArgs e)
     {
         blackScreenImage.Opacity = 0;

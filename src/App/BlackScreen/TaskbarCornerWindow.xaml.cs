@@ -3,7 +3,7 @@ namespace App.BlackScreen
     using System.Windows;
     using Common;
 
-    public sealed partial class TaskbarCornerWindow
+    public sealed partial class TaskbarCornerWindow : ICountdownWindow
     {
         public TaskbarCornerWindow()
         {
