@@ -7,7 +7,6 @@ using System.Linq;
 using System.Net;
 using System.Windows.Forms;
 using Common.Keyboard;
-using Screen = System.Windows.Forms.Screen;
 using Timer = System.Timers.Timer;
 
 namespace Common
