@@ -371,13 +371,16 @@ namespace Common
             menu.Opening += (sender, eventArgs) => hideItem.Text = string.Format(localization.TrayIconHideBlackScreenMenuItemText, ImagesNotAllowed ? WithoutPhotosShortcut : WithPhotosShortcut);
             using (var iconStream = _application.GetBlackScreenIconStream())
             {
-                return new NotifyIcon
+                var notifyIcon = new NotifyIcon
                 {
                     Icon = new Icon(iconStream),
                     Text = localization.TrayIconToolTipText,
                     ContextMenuStrip = menu,
                     Visible = true,
                 };
+                // The tool tip promises the features on a left click: it opens the right click's menu.
+                notifyIcon.MouseClick += (sender, eventArgs) => { if (eventArgs.Button == MouseButtons.Left) menu.Show(Cursor.Position); };
+                return notifyIcon;
             }
         }
 
