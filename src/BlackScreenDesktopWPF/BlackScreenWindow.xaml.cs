@@ -29,7 +29,6 @@ namespace BlackScreenDesktopWPF
         private Point _mousePosition;
         private bool _isLoaded;
         private const int DecodePixelWidth = 1024;
-        private const int DecodePixelHeight = 768;
         private IntPtr _windowHandle;
 
         public BlackScreenWindow(IApplicationController appController, System.Windows.Forms.Screen screen, bool isMainWindow)
@@ -81,10 +80,10 @@ namespace BlackScreenDesktopWPF
         {
             TimeLeftTextBox.Text = string.Format(Properties.Resources.YouHaveToWaitSec, timeLeft.Seconds);
             // For 90 seconds left this shows 1 minute 30 seconds; under a minute only seconds are
-            // shown. Hours are not included.
-            if (timeLeft.Minutes > 0)
+            // shown. Hours count as minutes: 1:02:05 shows 62 minutes 5 seconds.
+            if (timeLeft.TotalMinutes >= 1)
             {
-                TimeLeftTextBox.Text = string.Format(Properties.Resources.YouHaveToWaitMinSec, timeLeft.Minutes, timeLeft.Seconds);
+                TimeLeftTextBox.Text = string.Format(Properties.Resources.YouHaveToWaitMinSec, (int)timeLeft.TotalMinutes, timeLeft.Seconds);
             }
 
             // The popup closes once after one second; the timer stops itself in the handler.
@@ -210,11 +209,9 @@ namespace BlackScreenDesktopWPF
                     {
                         var bi = new BitmapImage();
                         bi.BeginInit();
-                        // Setting both decode width and height scales the image to exactly
-                        // 1024x768 pixels regardless of its aspect ratio, which also bounds the
-                        // memory held per photo.
+                        // Decoding at a width of 1024 pixels bounds the memory held per photo;
+                        // with the height left unset, the photo keeps its aspect ratio.
                         bi.DecodePixelWidth = DecodePixelWidth;
-                        bi.DecodePixelHeight = DecodePixelHeight;
                         // OnLoad reads the whole image during EndInit, so the file stream can be
                         // disposed right after; Freeze makes the bitmap read-only.
                         bi.CacheOption = BitmapCacheOption.OnLoad;
@@ -226,7 +223,9 @@ namespace BlackScreenDesktopWPF
                 }
                 catch (Exception)
                 {
-                    // Ignore.
+                    // A photo that cannot be read or decoded leaves the plain black screen.
+                    Show();
+                    return;
                 }
 
                 BlackScreenImage.Visibility = Visibility.Visible;

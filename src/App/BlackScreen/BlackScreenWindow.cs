@@ -73,12 +73,11 @@ public sealed partial class BlackScreenWindow : Window, IBlackScreenWindow
 
     public void ShowTimeLeftPopup (TimeSpan timeLeft)
     {
-        // Only the Minutes and Seconds components are used, so hours are dropped: 1:02:05 left
-        // shows as 2 minutes 5 seconds.
+        // Hours count as minutes: 1:02:05 left shows as 62 minutes 5 seconds.
         timeLeftText.Text = string.Format(BlackScreenStrings.SecondsLeftFormat(), timeLeft.Seconds);
-        if(timeLeft.Minutes > 0)
+        if(timeLeft.TotalMinutes >= 1)
         {
-            timeLeftText.Text = string.Format(BlackScreenStrings.MinutesSecondsFormat(), timeLeft.Minutes, timeLeft.Seconds);
+            timeLeftText.Text = string.Format(BlackScreenStrings.MinutesSecondsFormat(), (int)timeLeft.TotalMinutes, timeLeft.Seconds);
         }
         // The popup closes itself after one tick, so each call keeps the countdown visible for
         // about one second.
@@ -233,9 +232,9 @@ public sealed partial class BlackScreenWindow : Window, IBlackScreenWindow
             {
                 BitmapImage bitmap = new BitmapImage();
                 bitmap.BeginInit();
-                // Decoding at a fixed 1024x768 limits memory for large photos.
+                // Decoding at a width of 1024 limits memory for large photos; with the height
+                // left unset, the photo keeps its aspect ratio.
                 bitmap.DecodePixelWidth = 1024;
-                bitmap.DecodePixelHeight = 768;
                 // OnLoad reads the whole file during EndInit, so the stream can be closed by the
                 // using block while the bitmap is still in use.
                 bitmap.CacheOption = BitmapCacheOption.OnLoad;
