@@ -194,8 +194,8 @@ namespace BlackScreenDesktopWPF
         }
 
         /// <summary>
-        /// Builds three keyboard inputs by scan code, in the order Ctrl, Alt, F10, and sends them
-        /// in one SendInput call.
+        /// Builds keyboard inputs by scan code, pressing Ctrl, Alt, F10 and then releasing them in
+        /// reverse order, and sends them in one SendInput call.
         /// </summary>
         private void SendCtrlAltF10Keys()
         {
@@ -203,7 +203,7 @@ namespace BlackScreenDesktopWPF
             const int SCAN_CODE_CTRL = 0x1D;
             const int SCAN_CODE_ALT = 0x38;
 
-            var inputs = new User32.INPUT[3];
+            var inputs = new User32.INPUT[6];
             inputs[0] = new User32.INPUT
             {
                 type = (uint)User32.INPUTTYPE.INPUT_KEYBOARD,
@@ -240,6 +240,11 @@ namespace BlackScreenDesktopWPF
                     }
                 }
             };
+            for (var i = 0; i < 3; i++)
+            {
+                inputs[5 - i] = inputs[i];
+                inputs[5 - i].U.ki.dwFlags |= User32.KEYEVENTF.KEYEVENTF_KEYUP;
+            }
             User32.SendInput((uint)inputs.Length, inputs, User32.INPUT.Size);
         }
 

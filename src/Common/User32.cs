@@ -50,6 +50,7 @@ namespace Common
         [Flags]
         public enum KEYEVENTF : uint
         {
+            KEYEVENTF_KEYUP = 0x0002,
             KEYEVENTF_SCANCODE = 0x0008,
         }
 

@@ -34,7 +34,9 @@ namespace App.BlackScreen
         {
             var cultureName = this.Localization.UsedLanguage.CultureName;
             this.ApplyLanguage(cultureName: cultureName);
-            BlackScreenStrings.SetResourceCulture(new System.Globalization.CultureInfo(cultureName));
+            // The strings follow the thread's UI culture, which an unknown culture name leaves
+            // unchanged.
+            BlackScreenStrings.SetResourceCulture(System.Threading.Thread.CurrentThread.CurrentUICulture);
         }
 
         private void ApplyLanguage(string cultureName)
@@ -150,8 +152,8 @@ namespace App.BlackScreen
 
         private void SendActivationHotkey()
         {
-            // Sends Ctrl, Alt and F10 as key-down scan codes only; no key-up events are sent.
-            var inputs = new User32.INPUT[3];
+            // Sends Ctrl, Alt and F10 as key-down scan codes, then the key-ups in reverse order.
+            var inputs = new User32.INPUT[6];
             inputs[0].type = 1;
             inputs[0].U.ki.wScan = User32.ScanCodeShort.LCONTROL; // SCAN CODE FOR LEFT CTRL
             inputs[0].U.ki.dwFlags = User32.KEYEVENTF.SCANCODE;
@@ -161,7 +163,12 @@ namespace App.BlackScreen
             inputs[2].type = 1;
             inputs[2].U.ki.wScan = User32.ScanCodeShort.F10; // SCAN CODE FOR F10
             inputs[2].U.ki.dwFlags = User32.KEYEVENTF.SCANCODE;
-            User32.SendInput(3, inputs, User32.INPUT.Size);
+            for (var i = 0; i < 3; i++)
+            {
+                inputs[5 - i] = inputs[i];
+                inputs[5 - i].U.ki.dwFlags |= User32.KEYEVENTF.KEYUP;
+            }
+            User32.SendInput(6, inputs, User32.INPUT.Size);
         }
 
         protected override void OnExit(ExitEventArgs e)
