@@ -124,7 +124,9 @@ namespace App.BlackScreen
                 // processing; restored at the end.
                 this.TextChanged -= this.HandleTextChanged;
 
-                var paragraph = this.CaretPosition.Paragraph;
+                // Once SetTokens has cleared the blocks, the caret is in no paragraph; the text it
+                // appended is then in the last one.
+                var paragraph = this.CaretPosition.Paragraph ?? this.Document.Blocks.LastBlock as Paragraph;
                 // Uses the first run containing the text, so if the same text appears twice, the
                 // earlier occurrence is replaced.
                 var run = paragraph.Inlines.FirstOrDefault(i => i.ContentStart.GetTextInRun(LogicalDirection.Forward).Contains(query.Text)) as Run;
@@ -133,9 +135,9 @@ namespace App.BlackScreen
                 var container = this.CreateTokenContainer(query.Text, token);
 
                 paragraph.Inlines.InsertBefore(run, container);
-                // When the run is exactly the token text, the run is dropped. Otherwise only the
-                // part after the first match is kept. For "ab, cd" with text "ab, ", the rest is
-                // "cd"; any text before the match is discarded.
+                // When the run is exactly the token text, the run is dropped. Otherwise the parts
+                // before and after the first match are kept around the token. For "ab, cd" with
+                // text "ab, ", the rest is "cd"; for "x ab, " it is "x " before the token.
                 if (run.Text == query.Text)
                     {
                         paragraph.Inlines.Remove(run);
@@ -144,6 +146,7 @@ namespace App.BlackScreen
                     {
                         var restStart = run.Text.IndexOf(query.Text) + query.Text.Length;
 
+                        paragraph.Inlines.InsertBefore(container, new Run(run.Text.Substring(0, restStart - query.Text.Length)));
                         var rest = new Run(run.Text.Substring(restStart));
                         paragraph.Inlines.InsertAfter(run, rest);
                         paragraph.Inlines.Remove(run);
@@ -155,9 +158,9 @@ namespace App.BlackScreen
 
             private InlineUIContainer CreateTokenContainer(string text, object token)
             {
-                // Drops only the trailing space, so "red, " is tagged "red,"; other text is tagged
+                // Drops the trailing ", ", so "red, " is tagged "red"; other text is tagged
                 // unchanged.
-                var tag = text.EndsWith(", ") ? text.Substring(0, text.Length - 1) : text;
+                var tag = text.EndsWith(", ") ? text.Substring(0, text.Length - 2) : text;
 
                 var presenter = new ContentPresenter
                             {

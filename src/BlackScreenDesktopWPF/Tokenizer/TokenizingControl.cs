@@ -116,7 +116,9 @@ namespace BlackScreenDesktopWPF.Tokenizer
             // raise TextChanged and re-run the matcher on half-edited text.
             TextChanged -= OnTokenTextChanged;
 
-            var paragraph = CaretPosition.Paragraph;
+            // Once the Tags setter has cleared the blocks, the caret is in no paragraph; the text it
+            // appended is then in the last one.
+            var paragraph = CaretPosition.Paragraph ?? Document.Blocks.LastBlock as Paragraph;
 
             // Takes the first run ending with the input, which may not be the run at the caret
             // when an earlier run ends with the same text.
@@ -144,10 +146,12 @@ namespace BlackScreenDesktopWPF.Tokenizer
                 }
                 else
                 {
-                    // Keeps only what follows the first occurrence, e.g. run "ab;x" with input
-                    // "ab;" leaves "x"; text before the occurrence is dropped.
+                    // Keeps what follows the first occurrence after the token and what precedes it
+                    // before the token, e.g. run "ab;x" with input "ab;" leaves "x", and run "x;ab;"
+                    // leaves "x;".
                     int inputTextIndex = run.Text.IndexOf(inputText) + inputText.Length;
 
+                    paragraph.Inlines.InsertBefore(tokenContainer, new Run(run.Text.Substring(0, inputTextIndex - inputText.Length)));
                     var textRun = new Run(run.Text.Substring(inputTextIndex));
 
                     paragraph.Inlines.InsertAfter(run, textRun);
