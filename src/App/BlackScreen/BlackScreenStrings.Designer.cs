@@ -295,7 +295,7 @@ namespace App.BlackScreen {
         }
         
         public static string MinutesSecondsFormat() {
-            return GetResourceManager().GetString("ImageListFileCreation", resourceCulture);
+            return GetResourceManager().GetString("MinutesSecondsFormat", resourceCulture);
         }
         
         public static string SecondsLeftFormat() {

@@ -195,7 +195,7 @@ public sealed class FlickrImagePanel : UserControl, IComponentConnector
 		if (event_0.DataObject.GetDataPresent(typeof(string)))
 		{
 			string text = (string)event_0.DataObject.GetData(typeof(string));
-			if (!MatchesInputPattern(text))
+			if (MatchesInputPattern(text))
 			{
 				event_0.CancelCommand();
 			}
