@@ -52,16 +52,10 @@ namespace BlackScreenDesktopWPF
     public int SecondsToWaitBeforeHideBlackScreen
     {
       get { return Settings.Default.SecondsToWaitBeforeHideBlackScreen; }
-      // The int argument binds to the private int overload below, not the public string one. So
-      // this stores the seconds value, not a culture name.
-      set { SaveAppLanguageCultureName( value ); }
+      set { SaveSecondsToWaitBeforeHideBlackScreen( value ); }
     }
 
-    /// <summary>
-    /// Same name as the string method but picked by parameter type. It writes
-    /// SecondsToWaitBeforeHideBlackScreen.
-    /// </summary>
-    private void SaveAppLanguageCultureName( int seconds )
+    private void SaveSecondsToWaitBeforeHideBlackScreen( int seconds )
     {
       try
       {
