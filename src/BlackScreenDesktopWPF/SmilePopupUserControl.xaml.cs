@@ -188,15 +188,15 @@ namespace BlackScreenDesktopWPF
         }
 
         /// <summary>
-        /// IsTextAllowed is true when the text holds a non-digit, and a handled event drops that
-        /// input, so only digits reach the box.
+        /// Input holding a non-digit is marked handled, which drops it, so only digits reach the
+        /// box.
         /// </summary>
         private void OnNumericTextBoxPreviewTextInput(object sender, TextCompositionEventArgs eventArgs)
         {
-            eventArgs.Handled = this.IsTextAllowed(eventArgs.Text);
+            eventArgs.Handled = this.ContainsNonDigit(eventArgs.Text);
         }
 
-        private bool IsTextAllowed(string text)
+        private bool ContainsNonDigit(string text)
         {
             try
             {
@@ -220,7 +220,7 @@ namespace BlackScreenDesktopWPF
             if (eventArgs.DataObject.GetDataPresent(typeof(String)))
             {
                 var text = (String)eventArgs.DataObject.GetData(typeof(String));
-                if (this.IsTextAllowed(text))
+                if (this.ContainsNonDigit(text))
                 {
                     eventArgs.CancelCommand();
                 }
