@@ -10,7 +10,7 @@ using System.Windows;
 using System.Windows.Resources;
 using Common;
 using CountdownWindow = App.BlackScreen.TaskbarCornerWindow;
-using ScreenMonitor = System.Windows.Forms.Screen;
+using Screen = System.Windows.Forms.Screen;
 
 namespace BlackScreenDesktopWPF
 {
@@ -78,14 +78,14 @@ namespace BlackScreenDesktopWPF
             this.CopyFlickrImageListFromResources();
 
             this._appController = new ApplicationController(this, new CountdownWindow());
-            var primaryScreen = ScreenMonitor.PrimaryScreen;
+            var primaryScreen = Screen.PrimaryScreen;
             // The primary screen's window becomes MainWindow and is the only one shown in the
             // taskbar. Matching by DeviceName keeps it from being registered a second time in the
             // loop below.
             var mainWindow = new BlackScreenWindow(this._appController, primaryScreen, true) { ShowInTaskbar = true, };
             this._appController.Register(primaryScreen, mainWindow);
             MainWindow = mainWindow;
-            foreach (var screen in ScreenMonitor.AllScreens.Where(screen => screen.DeviceName != primaryScreen.DeviceName))
+            foreach (var screen in Screen.AllScreens.Where(screen => screen.DeviceName != primaryScreen.DeviceName))
             {
                 this._appController.Register(screen, new BlackScreenWindow(this._appController, screen, false) { ShowInTaskbar = false });
             }

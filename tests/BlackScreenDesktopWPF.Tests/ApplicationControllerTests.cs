@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using Common;
 using Common.Keyboard;
 using Xunit;
-using ScreenMonitor = System.Windows.Forms.Screen;
 
 namespace BlackScreenDesktopWPF.Tests
 {
@@ -30,8 +29,8 @@ namespace BlackScreenDesktopWPF.Tests
             _controller = new ApplicationController(_application, _countdownWindow);
             _mainWindow = new TestWindow(_controller, true);
             _otherWindow = new TestWindow(_controller, false);
-            _controller.Register(ScreenMonitor.PrimaryScreen, _mainWindow);
-            _controller.Register(ScreenMonitor.PrimaryScreen, _otherWindow);
+            _controller.Register(Screen.PrimaryScreen, _mainWindow);
+            _controller.Register(Screen.PrimaryScreen, _otherWindow);
         }
 
         public void Dispose()
@@ -251,8 +250,8 @@ namespace BlackScreenDesktopWPF.Tests
         public void TrayMenuShowsHidesOpensSettingsAndExitsAndDisposeRemovesIt()
         {
             var controller = new ApplicationController(_application, _countdownWindow);
-            controller.Register(ScreenMonitor.PrimaryScreen, _mainWindow);
-            controller.Register(ScreenMonitor.PrimaryScreen, _otherWindow);
+            controller.Register(Screen.PrimaryScreen, _mainWindow);
+            controller.Register(Screen.PrimaryScreen, _otherWindow);
             var notifyIcon = (NotifyIcon)typeof(ApplicationController).GetField("_notifyIcon", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(controller);
             var items = notifyIcon.ContextMenuStrip.Items;
             Assert.True(notifyIcon.Visible);
