@@ -475,7 +475,7 @@ namespace BlackScreenDesktopWPF
         {
             // The message is never marked handled, so default processing continues after the
             // controller is asked to show the black screen.
-            if (msg == (long)User32.WM_SHOWBLACKSCREEN)
+            if (msg == User32.WM_SHOWBLACKSCREEN)
             {
                 _appController.ShowBlackScreen(false);
             }

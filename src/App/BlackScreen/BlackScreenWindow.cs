@@ -178,8 +178,7 @@ public sealed partial class BlackScreenWindow : Window, IBlackScreenWindow
 
         // Setting bounds before maximizing makes the window maximize on its own monitor rather
         // than the one it was created on.
-        var bounds = screen.Bounds;
-        Top = bounds.Top;
+        Top = screen.Bounds.Top;
         Left = screen.Bounds.Left;
         Width = screen.Bounds.Width;
         Height = screen.Bounds.Height;
@@ -480,7 +479,7 @@ public sealed partial class BlackScreenWindow : Window, IBlackScreenWindow
 
     private IntPtr WndProc (IntPtr hwnd, int message, IntPtr wParam, IntPtr lParam, ref bool handled)
     {
-        // A show request from another instance always shows without images.
+        // A show request from another instance always shows with images allowed.
         if(message == User32.WM_SHOWBLACKSCREEN)
         {
             appController.ShowBlackScreen (false);

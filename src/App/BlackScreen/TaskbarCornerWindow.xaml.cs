@@ -23,8 +23,6 @@ namespace App.BlackScreen
             // the taskbar. The cast to int truncates, e.g. a right edge of 1920 and width 200.5
             // gives 1719.
             this.Left = (int)(workArea.Right - this.Width);
-
-            workArea = SystemParameters.WorkArea;
             this.Top = (int)(workArea.Bottom - this.Height);
         }
 

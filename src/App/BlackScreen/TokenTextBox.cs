@@ -104,7 +104,7 @@ namespace App.BlackScreen
             /// </summary>
             public void SetTokens(IEnumerable<string> tokens)
             {
-            this.Document.Blocks.Clear();
+                this.Document.Blocks.Clear();
 
                 foreach (var token in tokens)
                 {
@@ -119,7 +119,6 @@ namespace App.BlackScreen
 
             private void InsertToken(string text, object token)
             {
-            var query = new { Text = text };
                 // Unhooked while the inlines are rebuilt so the edits below do not re-enter token
                 // processing; restored at the end.
                 this.TextChanged -= this.HandleTextChanged;
@@ -129,24 +128,25 @@ namespace App.BlackScreen
                 var paragraph = this.CaretPosition.Paragraph ?? this.Document.Blocks.LastBlock as Paragraph;
                 // Uses the first run containing the text, so if the same text appears twice, the
                 // earlier occurrence is replaced.
-                var run = paragraph.Inlines.FirstOrDefault(i => i.ContentStart.GetTextInRun(LogicalDirection.Forward).Contains(query.Text)) as Run;
+                var run = paragraph.Inlines.FirstOrDefault(i => i.ContentStart.GetTextInRun(LogicalDirection.Forward).Contains(text)) as Run;
                 if (run != null)
                 {
-                var container = this.CreateTokenContainer(query.Text, token);
+                    var container = this.CreateTokenContainer(text, token);
 
-                paragraph.Inlines.InsertBefore(run, container);
-                // When the run is exactly the token text, the run is dropped. Otherwise the parts
-                // before and after the first match are kept around the token. For "ab, cd" with
-                // text "ab, ", the rest is "cd"; for "x ab, " it is "x " before the token.
-                if (run.Text == query.Text)
+                    paragraph.Inlines.InsertBefore(run, container);
+                    // When the run is exactly the token text, the run is dropped. Otherwise the
+                    // parts before and after the first match are kept around the token. For
+                    // "ab, cd" with text "ab, ", the rest is "cd"; for "x ab, " it is "x " before
+                    // the token.
+                    if (run.Text == text)
                     {
                         paragraph.Inlines.Remove(run);
                     }
                     else
                     {
-                        var restStart = run.Text.IndexOf(query.Text) + query.Text.Length;
+                        var restStart = run.Text.IndexOf(text) + text.Length;
 
-                        paragraph.Inlines.InsertBefore(container, new Run(run.Text.Substring(0, restStart - query.Text.Length)));
+                        paragraph.Inlines.InsertBefore(container, new Run(run.Text.Substring(0, restStart - text.Length)));
                         var rest = new Run(run.Text.Substring(restStart));
                         paragraph.Inlines.InsertAfter(run, rest);
                         paragraph.Inlines.Remove(run);
