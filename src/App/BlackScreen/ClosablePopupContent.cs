@@ -29,23 +29,23 @@ public sealed class ClosablePopupContent : UserControl, IComponentConnector
 		return Parent as Popup;
 	}
 
-	private void OnMouseLeftButtonDown(object instance, MouseButtonEventArgs event_0)
+	private void OnMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
 	{
-		if (!(instance is Button))
+		if (!(sender is Button))
 		{
-			event_0.Handled = true;
+			e.Handled = true;
 		}
 	}
 
-	private void OnMouseRightButtonDown(object instance, MouseButtonEventArgs event_0)
+	private void OnMouseRightButtonDown(object sender, MouseButtonEventArgs e)
 	{
-		if (!(instance is Button))
+		if (!(sender is Button))
 		{
-			event_0.Handled = true;
+			e.Handled = true;
 		}
 	}
 
-	private void OnCloseButtonClick(object instance, RoutedEventArgs event_0)
+	private void OnCloseButtonClick(object sender, RoutedEventArgs e)
 	{
 		if (GetPopup() != null)
 		{
@@ -53,10 +53,10 @@ public sealed class ClosablePopupContent : UserControl, IComponentConnector
 		}
 	}
 
-	private void OnHyperlinkRequestNavigate(object instance, RequestNavigateEventArgs event_0)
+	private void OnHyperlinkRequestNavigate(object sender, RequestNavigateEventArgs e)
 	{
-		event_0.Handled = true;
-		OpenUri(event_0.Uri);
+		e.Handled = true;
+		OpenUri(e.Uri);
 	}
 
 	private void OpenUri(Uri uri)
@@ -98,20 +98,20 @@ public sealed class ClosablePopupContent : UserControl, IComponentConnector
 	[DebuggerNonUserCode]
 	[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
 	[EditorBrowsable(EditorBrowsableState.Never)]
-	void IComponentConnector.Connect(int int_0, object object_0)
+	void IComponentConnector.Connect(int connectionId, object target)
 	{
-		switch (int_0)
+		switch (connectionId)
 		{
 		case 1:
-			((ClosablePopupContent)object_0).MouseLeftButtonDown += OnMouseLeftButtonDown;
-			((ClosablePopupContent)object_0).MouseRightButtonDown += OnMouseRightButtonDown;
+			((ClosablePopupContent)target).MouseLeftButtonDown += OnMouseLeftButtonDown;
+			((ClosablePopupContent)target).MouseRightButtonDown += OnMouseRightButtonDown;
 			break;
 		case 2:
-			CloseButton = (Button)object_0;
+			CloseButton = (Button)target;
 			CloseButton.Click += OnCloseButtonClick;
 			break;
 		case 3:
-			((Hyperlink)object_0).RequestNavigate += OnHyperlinkRequestNavigate;
+			((Hyperlink)target).RequestNavigate += OnHyperlinkRequestNavigate;
 			break;
 		default:
 			contentLoaded = true;

@@ -68,23 +68,23 @@ public sealed class FlickrImagePanel : UserControl, IComponentConnector
 		return FindBlackScreenWindow(element.Parent as FrameworkElement);
 	}
 
-	private void OnMouseLeftButtonDown(object instance, MouseButtonEventArgs event_0)
+	private void OnMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
 	{
-		if (!(instance is Button))
+		if (!(sender is Button))
 		{
-			event_0.Handled = true;
+			e.Handled = true;
 		}
 	}
 
-	private void OnMouseRightButtonDown(object instance, MouseButtonEventArgs event_0)
+	private void OnMouseRightButtonDown(object sender, MouseButtonEventArgs e)
 	{
-		if (!(instance is Button))
+		if (!(sender is Button))
 		{
-			event_0.Handled = true;
+			e.Handled = true;
 		}
 	}
 
-	private void OnCloseButtonClick(object instance, RoutedEventArgs event_0)
+	private void OnCloseButtonClick(object sender, RoutedEventArgs e)
 	{
 		if (GetPopup() != null)
 		{
@@ -92,10 +92,10 @@ public sealed class FlickrImagePanel : UserControl, IComponentConnector
 		}
 	}
 
-	private void OnHyperlinkRequestNavigate(object instance, RequestNavigateEventArgs event_0)
+	private void OnHyperlinkRequestNavigate(object sender, RequestNavigateEventArgs e)
 	{
-		event_0.Handled = true;
-		OpenUri(event_0.Uri);
+		e.Handled = true;
+		OpenUri(e.Uri);
 	}
 
 	private void OpenUri(Uri uri)
@@ -104,7 +104,7 @@ public sealed class FlickrImagePanel : UserControl, IComponentConnector
 		GetBlackScreenWindow().AppController.HideBlackScreen();
 	}
 
-	private void OnIsVisibleChanged(object instance, DependencyPropertyChangedEventArgs event_0)
+	private void OnIsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
 	{
 		if (IsVisible)
 		{
@@ -139,22 +139,22 @@ public sealed class FlickrImagePanel : UserControl, IComponentConnector
 		ThumbnailImage.Source = bitmapImage;
 	}
 
-	private void OnThumbnailMouseDown(object instance, MouseButtonEventArgs event_0)
+	private void OnThumbnailMouseDown(object sender, MouseButtonEventArgs e)
 	{
 		OpenUri(GetBlackScreenWindow().LastShownFlickrImage.Uri);
 	}
 
-	private void OnHideButtonClick(object instance, RoutedEventArgs event_0)
+	private void OnHideButtonClick(object sender, RoutedEventArgs e)
 	{
 		GetBlackScreenWindow().AppController.HideBlackScreen();
 	}
 
-	private void OnOpenImageButtonClick(object instance, RoutedEventArgs event_0)
+	private void OnOpenImageButtonClick(object sender, RoutedEventArgs e)
 	{
 		GetBlackScreenWindow().AppController.ShowBlackScreen(GetBlackScreenWindow().AppController.ImagesNotAllowed);
 	}
 
-	private void OnLoaded(object instance, RoutedEventArgs event_0)
+	private void OnLoaded(object sender, RoutedEventArgs e)
 	{
 		if (!initialized)
 		{
@@ -164,45 +164,45 @@ public sealed class FlickrImagePanel : UserControl, IComponentConnector
 		}
 	}
 
-	private void OnTagsTextChanged(object instance, TextChangedEventArgs event_0)
+	private void OnTagsTextChanged(object sender, TextChangedEventArgs e)
 	{
 		GetBlackScreenWindow().AppController.Tags = TagInput.GetTokens();
 	}
 
-	private void OnStartCountdownClick(object instance, RoutedEventArgs event_0)
+	private void OnStartCountdownClick(object sender, RoutedEventArgs e)
 	{
 		GetBlackScreenWindow().AppController.StartCountdown();
 	}
 
-	private void OnStopCountdownClick(object instance, RoutedEventArgs event_0)
+	private void OnStopCountdownClick(object sender, RoutedEventArgs e)
 	{
 		GetBlackScreenWindow().AppController.StopCountdown();
 	}
 
-	private void OnPreviewTextInput(object instance, TextCompositionEventArgs event_0)
+	private void OnPreviewTextInput(object sender, TextCompositionEventArgs e)
 	{
-		event_0.Handled = MatchesInputPattern(event_0.Text);
+		e.Handled = MatchesInputPattern(e.Text);
 	}
 
-	private bool MatchesInputPattern(string string_0)
+	private bool MatchesInputPattern(string text)
 	{
 		Regex regex = new Regex(NameLookup.eb(1046749577));
-		return regex.IsMatch(string_0);
+		return regex.IsMatch(text);
 	}
 
-	private void OnPasting(object instance, DataObjectPastingEventArgs event_0)
+	private void OnPasting(object sender, DataObjectPastingEventArgs e)
 	{
-		if (event_0.DataObject.GetDataPresent(typeof(string)))
+		if (e.DataObject.GetDataPresent(typeof(string)))
 		{
-			string text = (string)event_0.DataObject.GetData(typeof(string));
+			string text = (string)e.DataObject.GetData(typeof(string));
 			if (MatchesInputPattern(text))
 			{
-				event_0.CancelCommand();
+				e.CancelCommand();
 			}
 		}
 		else
 		{
-			event_0.CancelCommand();
+			e.CancelCommand();
 		}
 	}
 
@@ -220,85 +220,85 @@ public sealed class FlickrImagePanel : UserControl, IComponentConnector
 
 	[DebuggerNonUserCode]
 	[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-	internal Delegate CreateEventDelegate(Type type_0, string string_0)
+	internal Delegate CreateEventDelegate(Type delegateType, string handler)
 	{
-		return Delegate.CreateDelegate(type_0, this, string_0);
+		return Delegate.CreateDelegate(delegateType, this, handler);
 	}
 
 	[DebuggerNonUserCode]
 	[GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
 	[EditorBrowsable(EditorBrowsableState.Never)]
-	void IComponentConnector.Connect(int int_0, object object_0)
+	void IComponentConnector.Connect(int connectionId, object target)
 	{
-		switch (int_0)
+		switch (connectionId)
 		{
 		case 1:
-			((FlickrImagePanel)object_0).MouseLeftButtonDown += OnMouseLeftButtonDown;
-			((FlickrImagePanel)object_0).MouseRightButtonDown += OnMouseRightButtonDown;
-			((FlickrImagePanel)object_0).IsVisibleChanged += OnIsVisibleChanged;
-			((FlickrImagePanel)object_0).Loaded += OnLoaded;
+			((FlickrImagePanel)target).MouseLeftButtonDown += OnMouseLeftButtonDown;
+			((FlickrImagePanel)target).MouseRightButtonDown += OnMouseRightButtonDown;
+			((FlickrImagePanel)target).IsVisibleChanged += OnIsVisibleChanged;
+			((FlickrImagePanel)target).Loaded += OnLoaded;
 			break;
 		case 2:
-			((Button)object_0).Click += OnCloseButtonClick;
+			((Button)target).Click += OnCloseButtonClick;
 			break;
 		case 3:
-			OpenImageButton = (Button)object_0;
+			OpenImageButton = (Button)target;
 			OpenImageButton.Click += OnOpenImageButtonClick;
 			break;
 		case 4:
-			((Button)object_0).Click += OnHideButtonClick;
+			((Button)target).Click += OnHideButtonClick;
 			break;
 		case 5:
-			StatusTextBlock = (TextBlock)object_0;
+			StatusTextBlock = (TextBlock)target;
 			break;
 		case 6:
-			DetailsTextBlock = (TextBlock)object_0;
+			DetailsTextBlock = (TextBlock)target;
 			break;
 		case 7:
-			((Hyperlink)object_0).RequestNavigate += OnHyperlinkRequestNavigate;
+			((Hyperlink)target).RequestNavigate += OnHyperlinkRequestNavigate;
 			break;
 		case 8:
-			((TextBox)object_0).PreviewTextInput += OnPreviewTextInput;
-			((TextBox)object_0).AddHandler(DataObject.PastingEvent, new DataObjectPastingEventHandler(OnPasting));
+			((TextBox)target).PreviewTextInput += OnPreviewTextInput;
+			((TextBox)target).AddHandler(DataObject.PastingEvent, new DataObjectPastingEventHandler(OnPasting));
 			break;
 		case 9:
-			ActionsPanel = (StackPanel)object_0;
+			ActionsPanel = (StackPanel)target;
 			break;
 		case 10:
-			((Hyperlink)object_0).RequestNavigate += OnHyperlinkRequestNavigate;
+			((Hyperlink)target).RequestNavigate += OnHyperlinkRequestNavigate;
 			break;
 		case 11:
-			TagInput = (TokenTextBox)object_0;
+			TagInput = (TokenTextBox)target;
 			break;
 		case 12:
-			((TextBox)object_0).PreviewTextInput += OnPreviewTextInput;
-			((TextBox)object_0).AddHandler(DataObject.PastingEvent, new DataObjectPastingEventHandler(OnPasting));
+			((TextBox)target).PreviewTextInput += OnPreviewTextInput;
+			((TextBox)target).AddHandler(DataObject.PastingEvent, new DataObjectPastingEventHandler(OnPasting));
 			break;
 		case 13:
-			((TextBox)object_0).PreviewTextInput += OnPreviewTextInput;
-			((TextBox)object_0).AddHandler(DataObject.PastingEvent, new DataObjectPastingEventHandler(OnPasting));
+			((TextBox)target).PreviewTextInput += OnPreviewTextInput;
+			((TextBox)target).AddHandler(DataObject.PastingEvent, new DataObjectPastingEventHandler(OnPasting));
 			break;
 		case 14:
-			((Button)object_0).Click += OnStartCountdownClick;
+			((Button)target).Click += OnStartCountdownClick;
 			break;
 		case 15:
-			((Button)object_0).Click += OnStopCountdownClick;
+			((Button)target).Click += OnStopCountdownClick;
 			break;
 		case 16:
-			((Hyperlink)object_0).RequestNavigate += OnHyperlinkRequestNavigate;
+			((Hyperlink)target).RequestNavigate += OnHyperlinkRequestNavigate;
 			break;
 		case 17:
-			CreditTextBlock = (TextBlock)object_0;
+			CreditTextBlock = (TextBlock)target;
 			break;
 		case 18:
-			ImageLink = (Hyperlink)object_0;
+			ImageLink = (Hyperlink)target;
 			ImageLink.RequestNavigate += OnHyperlinkRequestNavigate;
 			break;
 		case 19:
-			CreditRun = (System.Windows.Documents.Run)object_0;
+			CreditRun = (System.Windows.Documents.Run)target;
 			break;
 		case 20:
-			ThumbnailImage = (Image)object_0;
+			ThumbnailImage = (Image)target;
 			ThumbnailImage.MouseDown += OnThumbnailMouseDown;
 			break;
 		default:
@@ -307,20 +307,20 @@ public sealed class FlickrImagePanel : UserControl, IComponentConnector
 		}
 	}
 
-	private static void OnThumbnailDownloadCompleted(object instance, EventArgs event_0)
+	private static void OnThumbnailDownloadCompleted(object sender, EventArgs e)
 	{
-		BitmapImage bitmapImage = instance as BitmapImage;
+		BitmapImage bitmapImage = sender as BitmapImage;
 		if (bitmapImage != null && bitmapImage.CanFreeze)
 		{
 			bitmapImage.Freeze();
 		}
 	}
 
-	private static object CreateTag(string string_0)
+	private static object CreateTag(string text)
 	{
-		if (string_0.EndsWith(NameLookup.eb(1046749519)))
+		if (text.EndsWith(NameLookup.eb(1046749519)))
 		{
-			return string_0.Substring(0, string_0.Length - 1).Trim().ToUpper();
+			return text.Substring(0, text.Length - 1).Trim().ToUpper();
 		}
 		return null;
 	}
